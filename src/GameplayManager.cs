@@ -860,6 +860,7 @@ public class GameplayManager : MonoBehaviour {
 	void GameMenuDialog_OnContinue()
 	{
 		Loom.QueueOnMainThread(()=> {
+			gameState = GameState.InProgress;
 			gameMenuDialog.gameObject.SetActive(false);
 
 			playerItem.gameObject.SetActive(true);

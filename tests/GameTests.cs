@@ -235,15 +235,19 @@ public class GameTests
 	}
 
 	[Fact]
-	public void MainMenuLeavesTheGame()
+	public void MainMenuLeavesTheGameAndCountsOnlyTheTimePlayed()
 	{
 		Boot();
-		Run(2.1f);
+		Run(1);
+		Find<GameplayHUD>().PauseButton();
+		Run(5);
+		Find<GamePauseMenu>().ContinueButton();
+		Run(1);
 		Find<GameplayHUD>().PauseButton();
 		Host.Step(0.05f);
 		Find<GamePauseMenu>().MainMenuButton();
 		Run(0.2f);
-		Assert.Contains("analytics GameExited: ExitState=GameQuit", log.ToString());
+		Assert.Matches(@"analytics GameExited: ExitState=GameQuit, .* GameDuration=2\.", log.ToString());
 		Assert.Equal(1, SceneManager.sceneCount);
 		Assert.Equal("MainMenu", SceneManager.GetSceneAt(0).name);
 	}
