@@ -180,12 +180,20 @@ public class GameTests
 		Throw(KeyCode.LeftArrow);
 		Assert.True(Shows("trolley0"));
 		Assert.DoesNotContain("chuteLeft", Game.Visible());
+		// the passenger is at 2 when the left chute ends, then at 3 when the right one does
 		NextBag();
-		// the passenger is at 4 when the left chute ends
+		Run(2);
 		Throw(KeyCode.LeftArrow);
 		Until(() => Shows("failure0"));
 		Assert.True(Shows("chuteDrop0_0"));
 		Assert.True(Shows("lives=2"));
+		Until(() => Lane() < 0);
+		NextBag();
+		Run(3);
+		Throw(KeyCode.RightArrow);
+		Until(() => Shows("failure0"));
+		Assert.True(Shows("chuteDrop1_0"));
+		Assert.True(Shows("lives=1"));
 		Assert.True(Shows("score=0"));
 	}
 
@@ -278,6 +286,7 @@ public class GameTests
 		Game.Boot(prefs);
 		NextBag(catchIt: false);
 		Assert.True(Shows("sound_off"));
+		Assert.False(Shows("sound_on"));
 		Assert.True(Shows("lives=2"));
 		Assert.DoesNotContain("sound ", log.ToString());
 	}
