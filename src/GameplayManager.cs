@@ -650,9 +650,9 @@ public class GameplayManager : MonoBehaviour {
 		// as the source.
 		levelThresholds = new int[thresholds.Length];
 
-		for(int i2=0; i2<thresholds.Length; i2++)
+		for(int i=0; i<thresholds.Length; i++)
 		{
-			levelThresholds[i2] = thresholds[i2];
+			levelThresholds[i] = thresholds[i];
 		}
 	}
 
@@ -746,10 +746,10 @@ public class GameplayManager : MonoBehaviour {
 				}
 
 				// shuffle the thresholds
-				for(int i3=0; i3<levelThresholds.Length; i3++)
+				for(int i=0; i<levelThresholds.Length; i++)
 				{
 					int randomIndex = UnityEngine.Random.Range(0, list.Count);
-					levelThresholds[i3] = list[randomIndex];
+					levelThresholds[i] = list[randomIndex];
 					list.RemoveAt(randomIndex);
 				}
 
