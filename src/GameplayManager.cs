@@ -149,8 +149,8 @@ public class GameplayManager : MonoBehaviour {
 		gameMenuDialog.OnMainMenu 			+= GameMenuDialog_OnMainMenu;
 		gameMenuDialog.OnHelp	 			+= GameMenuDialog_OnHelp;
 
-		hud.OnPause							+= GameMenuDialog_OnPause;
-		hud.OnToggleSound					+= GameMenuDialog_OnToggleSound;
+		hud.OnPause							+= Hud_OnPause;
+		hud.OnToggleSound					+= Hud_OnToggleSound;
 	}
 
 	private void OnDisable() {
@@ -177,8 +177,8 @@ public class GameplayManager : MonoBehaviour {
 		gameMenuDialog.OnMainMenu 			-= GameMenuDialog_OnMainMenu;
 		gameMenuDialog.OnHelp	 			-= GameMenuDialog_OnHelp;
 
-		hud.OnPause							-= GameMenuDialog_OnPause;
-		hud.OnToggleSound					-= GameMenuDialog_OnToggleSound;
+		hud.OnPause							-= Hud_OnPause;
+		hud.OnToggleSound					-= Hud_OnToggleSound;
 	}
 
 	public void PlayerController_OnGoLeft() {
@@ -383,7 +383,7 @@ public class GameplayManager : MonoBehaviour {
 	/// Costs one life for a bag thrown when no passenger is below, and clears every chute and
 	/// passenger so nothing scores meanwhile.
 	/// </summary>
-	void DropPassengerBag(int count)
+	void DropPassengerBag(int chuteIndex)
 	{
 		// decrement lives
 		num_of_lives--;
@@ -404,7 +404,7 @@ public class GameplayManager : MonoBehaviour {
 		chuteManagerRight.HideAll();
 
 		// play drop anim
-		chuteDropManager.StartAnim(count);
+		chuteDropManager.StartAnim(chuteIndex);
 
 		// failure
 		failureManager.StartAnim(sfAnim);
@@ -803,19 +803,19 @@ public class GameplayManager : MonoBehaviour {
 	void PostGameExitAnalytics(string exitState)
 	{
 		string eventName = AnalyticEvents.GameExited.ToString();
-		Dictionary<string, object> gameEventsPlayerGoals = new Dictionary<string,object>();
-		gameEventsPlayerGoals.Add(AnalyticKeys.ExitState.ToString(), exitState);
-		gameEventsPlayerGoals.Add(AnalyticKeys.StageReached.ToString(), totalStages);
-		gameEventsPlayerGoals.Add(AnalyticKeys.LevelReached.ToString(), totalLevels);
-		gameEventsPlayerGoals.Add(AnalyticKeys.BagsCaught.ToString(), totalBags);
-		gameEventsPlayerGoals.Add(AnalyticKeys.Score.ToString(), score);
-		gameEventsPlayerGoals.Add(AnalyticKeys.FinalFR.ToString(), framerateDelay);
-		gameEventsPlayerGoals.Add(AnalyticKeys.FinalBV.ToString(), highestBagValue);
-		gameEventsPlayerGoals.Add(AnalyticKeys.TutorialCount.ToString(), tutorialCount);
-		gameEventsPlayerGoals.Add(AnalyticKeys.GameDuration.ToString(), gameDuration);
-		gameEventsPlayerGoals.Add(AnalyticKeys.DifficultyLevel.ToString(), difficultyLevel.ToString());
+		Dictionary<string, object> eventData = new Dictionary<string,object>();
+		eventData.Add(AnalyticKeys.ExitState.ToString(), exitState);
+		eventData.Add(AnalyticKeys.StageReached.ToString(), totalStages);
+		eventData.Add(AnalyticKeys.LevelReached.ToString(), totalLevels);
+		eventData.Add(AnalyticKeys.BagsCaught.ToString(), totalBags);
+		eventData.Add(AnalyticKeys.Score.ToString(), score);
+		eventData.Add(AnalyticKeys.FinalFR.ToString(), framerateDelay);
+		eventData.Add(AnalyticKeys.FinalBV.ToString(), highestBagValue);
+		eventData.Add(AnalyticKeys.TutorialCount.ToString(), tutorialCount);
+		eventData.Add(AnalyticKeys.GameDuration.ToString(), gameDuration);
+		eventData.Add(AnalyticKeys.DifficultyLevel.ToString(), difficultyLevel.ToString());
 
-		Analytics.CustomEvent(eventName, gameEventsPlayerGoals);
+		Analytics.CustomEvent(eventName, eventData);
 	}
 
 	IEnumerator AnimAirplane()
@@ -889,14 +889,14 @@ public class GameplayManager : MonoBehaviour {
 		});
 	}
 
-	void GameMenuDialog_OnPause()
+	void Hud_OnPause()
 	{
 		Loom.QueueOnMainThread(()=> {
 			UpdateGameState(GameTransitions.Pause);
 		});
 	}
 
-	void GameMenuDialog_OnToggleSound()
+	void Hud_OnToggleSound()
 	{
 		Loom.QueueOnMainThread(()=> {
 			appManager.ToggleSound();
