@@ -768,10 +768,8 @@ public class GameplayManager : MonoBehaviour {
 		// level index sets the framerate
 		// to get a smooth cut off point
 		// we need a % of difference to be a % of framerate
-		framerateDelay = maxFR - (range * ((float)levelIndex / (float) levelThresholds.Length));
-		
-		float randomLrp = UnityEngine.Random.Range(-variance, variance);
-		framerateDelay += randomLrp;
+		framerateDelay = maxFR - (range * ((float)levelIndex / levelThresholds.Length));
+		framerateDelay += UnityEngine.Random.Range(-variance, variance);
 
 		Debug.Log("STG:" + totalStages + ", Lvl:" + levelIndex + ", FR:" + framerateDelay);
 	}
