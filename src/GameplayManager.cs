@@ -617,9 +617,8 @@ public class GameplayManager : MonoBehaviour {
 	#region Difficulty/Level
 
 	/// <summary>
-	/// Builds 20 rising bag counts per level. The step grows by 2 at indices 5, 10 and 15; 12 and
-	/// 16 are never reached because i % 5 is tested first for them only when it fails. Values run
-	/// 2, 3, 4, 5, 6, 9, 12...
+	/// Builds 20 rising bag counts per level. The step grows by 2 at indices 5, 10, 12 and 15, and
+	/// by 3 at 16. Values run 2, 3, 4, 5, 6, 9, 12...
 	/// </summary>
 	void CreateThresholds()
 	{
@@ -734,8 +733,8 @@ public class GameplayManager : MonoBehaviour {
 				{
 					levelStartFactor = 0.7f;
 				}
-				// With factor 0.5 over 20 entries, the start index is a random value from 10 to
-				// 19.
+				// At the first new stage the factor is 0.55, so over 20 entries the start index is a
+				// random value from 11 to 19.
 				levelIndex = UnityEngine.Random.Range((int) (thresholds.Length * levelStartFactor), thresholds.Length);
 
 				// create list of threshold
