@@ -9,8 +9,9 @@ public class BagItem : BaseItem {
 
 	public int bagIndex = 0;
 
-	private void Awake()
+	private new void Awake()
 	{
+		base.Awake();
 		Deactivate();
 	}
 

@@ -26,7 +26,7 @@ public class BaseItem : MonoBehaviour {
 		return sprites.Length - 1;
 	}
 
-	void Awake()
+	protected void Awake()
 	{
 		// store all the sprite renderers
 		spriteRenderers = new SpriteRenderer[sprites.Length];

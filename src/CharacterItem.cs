@@ -11,7 +11,7 @@ public class CharacterItem : BaseItem {
 
 	private TickTimer frameRateManager;
 
-	void Awake()
+	new void Awake()
 	{
 		frameRateManager = GetComponent<TickTimer>();
 

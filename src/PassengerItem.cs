@@ -10,7 +10,7 @@ public class PassengerItem : BaseItem {
 
 	public int num_of_bags;
 
-	protected void Awake()
+	protected new void Awake()
 	{
 		// step
 		stepManager = GetComponent<TickTimer>();
