@@ -67,7 +67,11 @@ public class PlayerItem : BaseItem {
 		// duration of throwing
 		yield return new WaitForSeconds(throwDelay);
 
-		GoLeft();
+		// a key pressed meanwhile has already stepped back
+		if(spriteIndex == sprites.Length-1)
+		{
+			GoLeft();
+		}
 	}
 
 	IEnumerator StartThrowLeft()
@@ -80,7 +84,10 @@ public class PlayerItem : BaseItem {
 		// duration of throwing
 		yield return new WaitForSeconds(throwDelay);
 
-		GoRight();
+		if(spriteIndex == 0)
+		{
+			GoRight();
+		}
 	}
 
 	public void UpdateCart(int count)
