@@ -437,9 +437,9 @@ public class GameplayManager : MonoBehaviour {
 	void FailureManager_OnFinishedAnim()
 	{
 		Loom.QueueOnMainThread(()=> {
-			Debug.Log("Close Success");
-			successManager.Stop();
-			successManager.HideAll();
+			Debug.Log("Close Failure");
+			failureManager.Stop();
+			failureManager.HideAll();
 
 			UpdateGameState(GameTransitions.LosePassenger);
 		});
