@@ -71,6 +71,8 @@ public class GameplayManager : MonoBehaviour {
 	int tutorialCount = 0;
 	float gameDuration = 0f;
 	bool isDropping;
+	// the chute drop and the failure animations of a passenger drop both end in LosePassenger
+	int passengerDropAnims;
 
 	void Awake()
 	{
@@ -387,6 +389,7 @@ public class GameplayManager : MonoBehaviour {
 	{
 		// decrement lives
 		num_of_lives--;
+		passengerDropAnims = 2;
 
 		// stop other systems
 		bagManager.Stop();
@@ -529,6 +532,11 @@ public class GameplayManager : MonoBehaviour {
 				break;
 
 			case GameTransitions.LosePassenger:
+				// the later of the two animations ends the turn
+				if(--passengerDropAnims > 0)
+				{
+					break;
+				}
 				if(num_of_lives <= 0)
 				{
 					UpdateGameState(GameTransitions.GameOver);

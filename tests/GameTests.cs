@@ -187,6 +187,11 @@ public class GameTests
 		Until(() => Shows("failure0"));
 		Assert.True(Shows("chuteDrop0_0"));
 		Assert.True(Shows("lives=2"));
+		// the round goes on once, when the longer chute drop ends
+		Until(() => Shows("failure2"));
+		Until(() => !Shows("failure2"));
+		Run(0.1f);
+		Assert.True(Shows("chuteDrop0_2"));
 		Until(() => Lane() < 0);
 		NextBag();
 		Run(3);
