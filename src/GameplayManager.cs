@@ -735,9 +735,9 @@ public class GameplayManager : MonoBehaviour {
 				levelIndex = 0;
 				
 				// The starting point moves 5% further into the table each stage and falls back to
-				// 70% after passing 100%.
+				// 70% on reaching 100%, where no level would be left to start at.
 				levelStartFactor += 0.05f;
-				if(levelStartFactor > 1.0f)
+				if(levelStartFactor >= 1.0f)
 				{
 					levelStartFactor = 0.7f;
 				}
